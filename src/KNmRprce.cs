@@ -62,6 +62,7 @@ namespace KNmRprceBD
             // Stores the endpoint values before the channel is built. A later InicializaServer can
             // then rebuild the channel the same way.
             com = new ServiceWrapper<ServiceReference.IAppServerService>(valueA, valueB).Channel;
+            ((IClientChannel)com).Faulted += OnChannelFaulted;
         }
         #endregion
 

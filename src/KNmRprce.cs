@@ -106,23 +106,15 @@ namespace KNmRprceBD
             }
             catch (CommunicationException excps)
             {
-                // Only one retry is made. If the retry or the login fails, that exception leaves
-                // this catch block unwrapped, so it is not turned into a COMException.
+                // The server may already have applied the delta, so it is not sent again. The
+                // channel is rebuilt and logged in for the caller's next call.
                 InicializaServer();
-                var toReturn = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out   ErrorCount, ref OwnerData);
-                if (toReturn == null)
-                    return DBNull.Value;
-                else
-                    return toReturn;
+                throw new COMException(excps.GetType().FullName + Message);
             }
             catch (TimeoutException timeout)
             {
                 InicializaServer();
-                var toReturn = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out   ErrorCount, ref OwnerData);
-                if (toReturn == null)
-                    return DBNull.Value;
-                else
-                    return toReturn;
+                throw new COMException(timeout.GetType().FullName + Message);
             }
             catch (Exception exc)
             {
@@ -562,23 +554,15 @@ namespace KNmRprceBD
             }
             catch (CommunicationException excps)
             {
-                // EjecutarSQL retries after both a lost connection and a timeout. The input is
-                // cast again because the variables from the try block are out of scope here.
+                // The server may already have run the statement, so it is not run again. After a
+                // lost connection or a timeout the channel is rebuilt and logged in for the next call.
                 InicializaServer();
-                object[] p_pDataIN = (object[])pDataIN;
-                object[] m_pDataOUT;
-                int result = com.EjecutarSQL(p_pDataIN, out m_pDataOUT, out pStError);
-                pDataOUT = m_pDataOUT;
-                return result;
+                throw new COMException(excps.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException timeout)
             {
                 InicializaServer();
-                object[] p_pDataIN = (object[])pDataIN;
-                object[] m_pDataOUT;
-                int result = com.EjecutarSQL(p_pDataIN, out m_pDataOUT, out pStError);
-                pDataOUT = m_pDataOUT;
-                return result;
+                throw new COMException(timeout.GetType().FullName + "  " + Message);
             }
             catch (Exception exc)
             {

@@ -197,7 +197,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ALostConnection_IsRetriedAfterALoginByAS_GetRecordsAndEjecutarSQL()
+        public void ALostConnection_IsRetriedAfterALoginByAS_GetRecords()
         {
             LogIn();
             SaveRows("Kept", "kept");
@@ -205,10 +205,21 @@ namespace Tests
             int recsOut;
             object parameters = null;
             Assert.Equal("kept", ReadRows("Kept", out recsOut, ref parameters));
+        }
+
+        [Fact]
+        public void ALostConnection_FailsAS_ApplyUpdatesAndEjecutarSQL_WithoutSendingThemAgain_AndLogsInForTheNextCall()
+        {
+            LogIn();
+            RestartServer();
+            var exc = Assert.Throws<COMException>(() => SaveRows("Once", "row"));
+            Assert.Matches(@"^System\.[\w.]+Exception" + Inactivity + "$", exc.Message);
+            SaveRows("Once", "row");
 
             RestartServer();
             object dataOut;
             string error;
+            Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
             Assert.Equal(0, server.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
         }
 

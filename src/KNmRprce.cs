@@ -19,7 +19,7 @@ namespace KNmRprceBD
     {
         /// <summary>
         /// Replaced as a whole by Set_Appserver and by each reconnect. The channel it replaces is
-        /// neither closed nor aborted.
+        /// aborted first.
         /// </summary>
         ServiceReference.IAppServerService com;
         object g_data_in;
@@ -46,9 +46,10 @@ namespace KNmRprceBD
             // by the last ProgramLogin. If either method has not been called yet, this reconnects
             // with null values.
             Set_Appserver(g_valueA, g_valueB);
-            // ProgramLogin only returns 0 for communication and timeout failures. Here a result of
-            // 1 is the only one treated as a failed login, so other nonzero codes pass silently.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            // ProgramLogin returns 0 for communication and timeout failures and 1 for a refused
+            // login. Both are treated as a failed login, so other nonzero codes pass silently.
+            int result = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
+            if (result == 0 || result == 1)
             {
                 throw new COMException(g_Txterror);
             }
@@ -61,6 +62,8 @@ namespace KNmRprceBD
             g_valueB = valueB;
             // Stores the endpoint values before the channel is built. A later InicializaServer can
             // then rebuild the channel the same way.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<ServiceReference.IAppServerService>(valueA, valueB).Channel;
             ((IClientChannel)com).Faulted += OnChannelFaulted;
         }
@@ -76,11 +79,24 @@ namespace KNmRprceBD
             if (com != null)
             {
                 // A faulted channel has to be aborted, because Close on it throws. A channel that
-                // is open or still opening is closed gracefully.
+                // is open or still opening is closed gracefully, and aborted if that close fails.
                 if (((IClientChannel)com).State == CommunicationState.Faulted)
                     ((IClientChannel)com).Abort();
                 else
-                    ((IClientChannel)com).Close();
+                {
+                    try
+                    {
+                        ((IClientChannel)com).Close();
+                    }
+                    catch (CommunicationException)
+                    {
+                        ((IClientChannel)com).Abort();
+                    }
+                    catch (TimeoutException)
+                    {
+                        ((IClientChannel)com).Abort();
+                    }
+                }
             }
         }
         #endregion

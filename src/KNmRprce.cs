@@ -47,7 +47,7 @@ namespace KNmRprceBD
             // with null values.
             Set_Appserver(g_valueA, g_valueB);
             // ProgramLogin returns 0 for communication and timeout failures and 1 for a refused
-            // login. Both are treated as a failed login, so other nonzero codes pass silently.
+            // login. Both are treated as a failed login. Other codes pass silently.
             int result = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
             if (result == 0 || result == 1)
             {
@@ -570,8 +570,8 @@ namespace KNmRprceBD
             }
             catch (CommunicationException excps)
             {
-                // The server may already have run the statement, so it is not run again. After a
-                // lost connection or a timeout the channel is rebuilt and logged in for the next call.
+                // The server may already have run the statement, so it is not run again. The
+                // channel is rebuilt and logged in for the caller's next call.
                 InicializaServer();
                 throw new COMException(excps.GetType().FullName + "  " + Message);
             }

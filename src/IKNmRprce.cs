@@ -11,7 +11,7 @@ namespace KNmRprceBD
     [Guid("26A15702-DA83-4AD6-9BE5-A07BD7C0F954")]
     public interface IKNmRprce
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string hostAndPort, string serviceName);
         /// <summary>
         /// This returns the service's login result, or 0 when the service cannot be reached.
         /// </summary>

@@ -25,8 +25,8 @@ namespace KNmRprceBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_hostAndPort;
+        string g_serviceName;
         /// <summary>
         /// Appended after the exception type name in timeout and lost-connection errors. The caller
         /// sees, for example, "System.TimeoutException" followed directly by this text.
@@ -45,7 +45,7 @@ namespace KNmRprceBD
             // Reuses the endpoint values saved by the last Set_Appserver and the login data saved
             // by the last ProgramLogin. If either method has not been called yet, this reconnects
             // with null values.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_hostAndPort, g_serviceName);
             // ProgramLogin returns 0 for communication and timeout failures and 1 for a refused
             // login. Both are treated as a failed login. Other codes pass silently.
             int result = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
@@ -56,15 +56,15 @@ namespace KNmRprceBD
         }
 
         #region IKNmRprceBD Members
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string hostAndPort, string serviceName)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_hostAndPort = hostAndPort;
+            g_serviceName = serviceName;
             // Stores the endpoint values before the channel is built. A later InicializaServer can
             // then rebuild the channel the same way.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<ServiceReference.IAppServerService>(valueA, valueB).Channel;
+            com = new ServiceWrapper<ServiceReference.IAppServerService>(hostAndPort, serviceName).Channel;
             ((IClientChannel)com).Faulted += OnChannelFaulted;
         }
         #endregion

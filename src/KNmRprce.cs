@@ -55,7 +55,7 @@ namespace KNmRprceBD
             }
         }
 
-        #region IKNmRprceBD Members
+        #region IKNmRprce Members
         public void Set_Appserver(string hostAndPort, string serviceName)
         {
             g_hostAndPort = hostAndPort;
@@ -340,7 +340,7 @@ namespace KNmRprceBD
         }
         #endregion
 
-        #region IKNmRprceBD Members
+        #region IKNmRprce Members
 
         /// <summary>
         /// This is the login call. Its result is also what InicializaServer uses to decide whether

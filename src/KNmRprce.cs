@@ -107,7 +107,7 @@ namespace KNmRprceBD
             try
             {
                 // COM callers get DBNull instead of null when the service returns nothing.
-                var toReturn = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out   ErrorCount, ref OwnerData);
+                var toReturn = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out   ErrorCount, ref OwnerData);
                 if (toReturn == null)
                     return DBNull.Value;
                 else
@@ -176,14 +176,14 @@ namespace KNmRprceBD
             {
                 throw new COMException(fexc.Message);
             }
-            catch (CommunicationException excps)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 var toReturn = com.AS_GetRecords(ProviderName, Count, out   RecsOut, Options, CommandText, ref   m_Params, ref OwnerData);
                 Params = "";
                 return toReturn;
             }
-            catch (TimeoutException timeout)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 var toReturn = com.AS_GetRecords(ProviderName, Count, out   RecsOut, Options, CommandText, ref   m_Params, ref OwnerData);
@@ -220,7 +220,7 @@ namespace KNmRprceBD
             {
                 throw new COMException(fexc.Message);
             }
-            catch (CommunicationException excps)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, m_Data);
@@ -248,7 +248,7 @@ namespace KNmRprceBD
             {
                 throw new COMException(fexc.Message);
             }
-            catch (CommunicationException excps)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -273,7 +273,7 @@ namespace KNmRprceBD
             {
                 throw new COMException(fexc.Message);
             }
-            catch (CommunicationException excps)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -298,7 +298,7 @@ namespace KNmRprceBD
             {
                 throw new COMException(fexc.Message);
             }
-            catch (CommunicationException excps)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref   OwnerData);
@@ -508,8 +508,7 @@ namespace KNmRprceBD
             try
             {
                 object[] p_pDataIN = (object[])pDataIN;
-                int result = com.GenerarRMT(p_pDataIN);
-                return result;
+                return com.GenerarRMT(p_pDataIN);
             }
             catch (FaultException fexc)
             {
